@@ -1,0 +1,182 @@
+using System;
+using System.Linq;
+using Android.App;
+using Firebase.Messaging;
+using Android.Util;
+using Android.Content;
+using Android.Media;
+using Android.Graphics;
+using AndroidX.Core.App;
+using Android.OS;
+using Xamarin.Forms;
+using Java.Net;
+using MvvmHelpers;
+
+namespace Renrator.Droid
+{
+    [Service(Exported = false, Enabled = true), IntentFilter(new[] { "com.google.firebase.MESSAGING_EVENT" })]
+    public class MyFirebaseMessagingService : FirebaseMessagingService
+    {
+        // Firebase - Getting notification when app is in the Foreground
+        const string TAG = "MyFirebaseMsgService";
+
+        public override void OnMessageSent(string msgId)
+        {
+            base.OnMessageSent(msgId);
+        }
+
+        public override void OnDeletedMessages()
+        {
+            base.OnDeletedMessages();
+        }
+
+        // Async void: a failing save isn't observed by Firebase, and the token is saved only while
+        // a Forms App instance exists.
+        public async override void OnNewToken(string p0)
+        {
+            base.OnNewToken(p0);
+            if (Xamarin.Forms.Application.Current is App app)
+            {
+                await app.SaveToken(p0);
+            }
+        }
+
+        // Only the data payload is read, so messages carrying just a notification block show
+        // nothing here.
+        public override void OnMessageReceived(RemoteMessage message)
+        {
+            SendNotification(message);
+        }
+
+        Notification ForegroundNotification(int notificationId, string title, string message)
+        {
+            Intent intent = new Intent(this, typeof(MainActivity));
+            intent.PutExtra("title", title);
+            intent.PutExtra("message", message);
+
+            // The notification id doubles as the request code, so each notification keeps its own
+            // title and message extras.
+            PendingIntent pendingIntent = PendingIntent.GetActivity(ApplicationContext, notificationId, intent, PendingIntentFlags.UpdateCurrent);
+
+            using (NotificationManager manager = NotificationManager.FromContext(ApplicationContext))
+            {
+                int resource = Resource.Drawable.ic_notification;
+                int logoResource = Resource.Drawable.renrator_splash;
+
+                NotificationCompat.Builder notification = new NotificationCompat.Builder(ApplicationContext)
+                    .SetSmallIcon(resource) // Android Default Notification Icon
+                    .SetLargeIcon(BitmapFactory.DecodeResource(Android.App.Application.Context.Resources, logoResource))
+                    .SetContentTitle(title)
+                    .SetContentText(message)
+                    .SetStyle(new NotificationCompat.BigTextStyle().BigText(message))
+                    .SetAutoCancel(true) // Dismiss from the notif. area when clicked
+                    .SetSound(RingtoneManager.GetDefaultUri(RingtoneType.Notification))
+                    .SetContentIntent(pendingIntent);
+
+                if ((int)Android.OS.Build.VERSION.SdkInt >= 21)
+                {
+                    notification.SetSmallIcon(Resource.Drawable.ic_notification); // Android 5.0+ Notification Icon
+                }
+
+                if ((int)Android.OS.Build.VERSION.SdkInt >= 26)
+                {
+                    // The channel id and name are both the package name. A channel is created once
+                    // and reused after that.
+                    string channelZero = ApplicationContext.PackageName;
+                    NotificationChannel channel = manager.GetNotificationChannel(channelZero);
+
+                    if (channel == null)
+                    {
+                        channel = new NotificationChannel(channelZero, channelZero, NotificationImportance.Default)
+                        {
+                            LockscreenVisibility = NotificationVisibility.Public
+                        };
+
+                        manager.CreateNotificationChannel(channel);
+                    }
+
+                    channel.Dispose();
+                    notification = notification.SetChannelId(channelZero);
+                }
+
+                // Sound plays here on top of the channel's own sound, so both may play.
+                PlayNotificationSound();
+
+                return notification.Build();
+            }
+        }
+
+        // Shows nothing unless "body" is non-empty. In the foreground it uses an in-app popup,
+        // otherwise a system notification.
+        void SendNotification(Firebase.Messaging.RemoteMessage message)
+        {
+            try
+            {
+                string title = "";
+                string notificationMessage = "";
+                string link = "";
+
+                if (message?.Data != null)
+                {
+                    if (message.Data.Any(p => p.Key == "title"))
+                    {
+                        title = message.Data.FirstOrDefault(p => p.Key == "title").Value;
+                    }
+
+                    if (message.Data.Any(p => p.Key == "body"))
+                    {
+                        notificationMessage = message.Data.FirstOrDefault(p => p.Key == "body").Value;
+                    }
+
+                    if (message.Data.Any(p => p.Key == "link"))
+                    {
+                        link = message.Data.FirstOrDefault(p => p.Key == "link").Value;
+                    }
+
+                    if (!(string.IsNullOrEmpty(notificationMessage)))
+                    {
+                        // All errors are swallowed, so a bad payload drops the message without a
+                        // trace.
+                        if (Xamarin.Forms.Application.Current is App app && app.IsForeground == true)
+                        {
+                            PlayNotificationSound();
+                            app.ShowForegroundPushNotification(title, notificationMessage, link);
+                        }
+                        else
+                        {
+                            int notificationId = GenerateNotificationId();
+
+                            var notification = ForegroundNotification(notificationId, title, notificationMessage);
+                            NotificationManagerCompat.From(this).Notify(notificationId, notification);
+                        }
+                    }
+                }
+            }
+            catch (Exception)
+            {
+
+            }
+        }
+
+        // Truncates epoch milliseconds to int, so ids can be negative. Two calls in the same
+        // millisecond give the same id and replace each other.
+        public static int GenerateNotificationId()
+        {
+            return (int)new Java.Util.Date().Time;
+        }
+
+        void PlayNotificationSound()
+        {
+            try
+            {
+                var uri = RingtoneManager.GetDefaultUri(RingtoneType.Notification);
+                var ringtone = RingtoneManager.GetRingtone(ApplicationContext, uri);
+                ringtone.Play();
+            }
+            catch (Exception)
+            {
+
+            }
+        }
+    }
+}
