@@ -9,6 +9,7 @@ using Newtonsoft.Json;
 using Xamarin.Forms.Platform.Android;
 using static Java.Net.Proxy;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(CustomWebView), typeof(Renrator.Droid.Renderers.CustomWebViewRenderer))]
 namespace Renrator.Droid.Renderers
 {
     public class CustomWebViewRenderer : WebViewRenderer

@@ -1,0 +1,37 @@
+// Stand-in for Plugin.Settings (not served here): plain app settings, one file a key in DEVICE_DATA/settings.
+using System;
+using System.IO;
+using Plugin.Settings.Abstractions;
+
+namespace Plugin.Settings.Abstractions
+{
+    public interface ISettings
+    {
+        bool AddOrUpdateValue(string key, string value);
+        string GetValueOrDefault(string key, string defaultValue);
+    }
+}
+
+namespace Plugin.Settings
+{
+    public static class CrossSettings
+    {
+        public static ISettings Current { get; } = new FileSettings();
+
+        class FileSettings : ISettings
+        {
+            static string PathOf(string key) => Path.Combine(
+                Environment.GetEnvironmentVariable("DEVICE_DATA") ?? Path.Combine(Path.GetTempPath(), "renrator-phone"), "settings", key);
+
+            public bool AddOrUpdateValue(string key, string value)
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(PathOf(key)));
+                File.WriteAllText(PathOf(key), value);
+                return true;
+            }
+
+            public string GetValueOrDefault(string key, string defaultValue) =>
+                File.Exists(PathOf(key)) ? File.ReadAllText(PathOf(key)) : defaultValue;
+        }
+    }
+}
