@@ -84,6 +84,11 @@ namespace Android
             Xamarin.Essentials.MainThread.Context = loop;
             Run(() =>
             {
+                // A new process: nothing of the last one's app stays subscribed or shown.
+                const BindingFlags hidden = BindingFlags.NonPublic | BindingFlags.Static;
+                typeof(Xamarin.Forms.MessagingCenter).GetMethod("ClearSubscribers", hidden).Invoke(null, null);
+                typeof(Xamarin.Essentials.Connectivity).GetField("ConnectivityChanged", hidden).SetValue(null, null);
+                typeof(Xamarin.Essentials.Connectivity).GetField("access", hidden).SetValue(null, Xamarin.Essentials.NetworkAccess.Internet);
                 Activities.Clear();
                 Notifications.Clear();
                 Channels.Clear();
@@ -91,6 +96,7 @@ namespace Android
                 services.Clear();
                 Webkit.CookieManager.Instance = new Webkit.CookieManager();
                 Xamarin.Forms.Platform.Android.Screen.Alert = null;
+                Xamarin.Forms.Platform.Android.Screen.Application = null;
                 while (Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Count > 0)
                     Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAsync();
                 Application = (Android.App.Application)Activator.CreateInstance(Types<ApplicationAttribute>().Single(), IntPtr.Zero, Runtime.JniHandleOwnership.DoNotTransfer);

@@ -72,16 +72,18 @@ namespace Renrator.Tests
             while (!(seen = read()).Contains(text))
             {
                 if (watch.Elapsed > TimeSpan.FromSeconds(seconds))
-                    throw new Xunit.Sdk.XunitException($"'{text}' did not show within {seconds} s in:\n{seen}");
+                    throw new Xunit.Sdk.XunitException($"'{text}' did not show within {seconds} s in:\n{seen}\nOUT:" + output);
                 Thread.Sleep(100);
             }
             return seen;
         }
 
+        /// <summary>Closes the onboarding slides with the back button and types the account into the login page.</summary>
         protected void SignIn(string user = "ana", string password = "secreto")
         {
-            Start();
-            WaitForScreen("page: LoginPage");
+            WaitForScreen("modal: OnboardingPage");
+            Run("back");
+            WaitForScreen("[3] button: Iniciar sesión");
             Run("type 1 " + user);
             Run("type 2 " + password);
             Run("tap 3");

@@ -8,8 +8,9 @@ namespace Renrator.Tests
         public void OpensLoginPageWithoutUserThenHomePageOnceStored()
         {
             Start();
-            var screen = WaitForScreen("page: LoginPage");
-            Assert.Contains("[1] entry (Usuario)", screen);
+            WaitForScreen("modal: OnboardingPage");
+            Run("back");
+            var screen = WaitForScreen("[1] entry (Usuario)");
             Assert.Contains("[2] entry (Contraseña)", screen);
             Assert.Contains("[3] button: Iniciar sesión", screen);
 
