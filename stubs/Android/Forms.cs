@@ -212,6 +212,8 @@ namespace Xamarin.Forms.Platform.Android
         // Creates the registered renderer of each element in the tree that has none yet.
         internal static void Render(Element element)
         {
+            if (element is VisualElement visual)
+                visual.IsPlatformEnabled = true;
             if (!renderers.TryGetValue(element, out _) && Registrar.Registered.GetHandlerTypeForObject(element) is Type type
                 && typeof(WebViewRenderer).IsAssignableFrom(type))
             {

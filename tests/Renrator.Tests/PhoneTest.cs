@@ -3,6 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using Xunit;
 
@@ -60,6 +61,14 @@ namespace Renrator.Tests
 
         protected string Run(string command) => Phone.Program.Execute(command);
 
+        /// <summary>Taps the numbered item of the screen that shows the text.</summary>
+        protected void Tap(string text)
+        {
+            var number = Regex.Match(Run("screen"), @"\[(\d+)\] " + Regex.Escape(text)).Groups[1].Value;
+            Assert.NotEqual("", number);
+            Run("tap " + number);
+        }
+
         /// <summary>Waits, within a bound, until the screen holds the text; returns the screen.</summary>
         protected string WaitForScreen(string text, int seconds = 15) => WaitFor(() => Run("screen"), text, seconds);
 
@@ -87,6 +96,13 @@ namespace Renrator.Tests
             Run("type 1 " + user);
             Run("type 2 " + password);
             Run("tap 3");
+        }
+
+        protected void SignedIn()
+        {
+            Start();
+            SignIn();
+            WaitForScreen("text: Bienvenido, ana");
         }
 
         public void Dispose() => Android.Phone.Shutdown();
