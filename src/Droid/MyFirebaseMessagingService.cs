@@ -52,10 +52,10 @@ namespace Renrator.Droid
         {
             Intent intent = new Intent(this, typeof(MainActivity));
             intent.PutExtra("title", title);
-            intent.PutExtra("message", message);
+            intent.PutExtra("body", message);
 
             // The notification id doubles as the request code, so each notification keeps its own
-            // title and message extras.
+            // title and body extras.
             PendingIntent pendingIntent = PendingIntent.GetActivity(ApplicationContext, notificationId, intent, PendingIntentFlags.UpdateCurrent);
 
             using (NotificationManager manager = NotificationManager.FromContext(ApplicationContext))

@@ -74,7 +74,7 @@ namespace Renrator.Tests
 
         protected string WaitForOutput(string text, int seconds = 15) => WaitFor(() => Output, text, seconds);
 
-        static string WaitFor(Func<string> read, string text, int seconds)
+        protected static string WaitFor(Func<string> read, string text, int seconds = 15)
         {
             var watch = Stopwatch.StartNew();
             string seen;
