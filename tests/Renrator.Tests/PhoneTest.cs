@@ -81,7 +81,7 @@ namespace Renrator.Tests
             while (!(seen = read()).Contains(text))
             {
                 if (watch.Elapsed > TimeSpan.FromSeconds(seconds))
-                    throw new Xunit.Sdk.XunitException($"'{text}' did not show within {seconds} s in:\n{seen}\nOUT:" + output);
+                    throw new Xunit.Sdk.XunitException($"'{text}' did not show within {seconds} s in:\n{seen}\nprinted:\n" + output);
                 Thread.Sleep(100);
             }
             return seen;
