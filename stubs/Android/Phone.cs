@@ -45,7 +45,6 @@ namespace Android
             public override void Send(SendOrPostCallback d, object state) => Run(() => d(state));
         }
 
-        public static SynchronizationContext MainThread => loop;
         public static bool IsMainThread => Thread.CurrentThread == loop?.Thread;
         public static void Post(Action action) => loop.Post(_ => action(), null);
 
