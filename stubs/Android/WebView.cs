@@ -90,7 +90,6 @@ namespace Android.Webkit
                         CookieManager.Instance.Jar.SetCookies(new Uri(url), header);
                     if (response.Headers.Location == null)
                     {
-                        page.Url = url;
                         if (response.Content.Headers.ContentType?.MediaType == "text/html")
                             Read(page, url, await response.Content.ReadAsStringAsync());
                         Show(page, response.IsSuccessStatusCode);

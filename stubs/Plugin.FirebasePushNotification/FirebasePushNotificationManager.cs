@@ -40,17 +40,19 @@ namespace Plugin.FirebasePushNotification
 
         public void RegisterForPushNotifications()
         {
-            if (Token == null)
+            var token = Token;
+            if (token == null)
             {
+                token = Guid.NewGuid().ToString("N");
                 Directory.CreateDirectory(Path.GetDirectoryName(TokenFile));
-                File.WriteAllText(TokenFile, Guid.NewGuid().ToString("N"));
-                Console.WriteLine("firebase token: " + Token);
+                File.WriteAllText(TokenFile, token);
+                Console.WriteLine("firebase token: " + token);
             }
             foreach (var service in Android.Phone.Services("com.google.firebase."))
             {
-                ((Firebase.Messaging.FirebaseMessagingService)service).OnNewToken(Token);
+                ((Firebase.Messaging.FirebaseMessagingService)service).OnNewToken(token);
             }
-            OnTokenRefresh?.Invoke(this, new FirebasePushNotificationTokenEventArgs(Token));
+            OnTokenRefresh?.Invoke(this, new FirebasePushNotificationTokenEventArgs(token));
         }
 
         public event EventHandler<FirebasePushNotificationTokenEventArgs> OnTokenRefresh;

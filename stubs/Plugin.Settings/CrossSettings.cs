@@ -1,5 +1,4 @@
 // Stand-in for Plugin.Settings (not served here): plain app settings, one file a key in DEVICE_DATA/settings.
-using System;
 using System.IO;
 using Plugin.Settings.Abstractions;
 
@@ -20,8 +19,7 @@ namespace Plugin.Settings
 
         class FileSettings : ISettings
         {
-            static string PathOf(string key) => Path.Combine(
-                Environment.GetEnvironmentVariable("DEVICE_DATA") ?? Path.Combine(Path.GetTempPath(), "renrator-phone"), "settings", key);
+            static string PathOf(string key) => Path.Combine(Xamarin.Essentials.FileSystem.AppDataDirectory, "settings", key);
 
             public bool AddOrUpdateValue(string key, string value)
             {
