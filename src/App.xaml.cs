@@ -17,6 +17,8 @@ namespace Renrator
         private static Application app;
         public bool IsForeground;
         public static MainPage _homePage;
+        static EventHandler<FirebasePushNotificationTokenEventArgs> _tokenRefreshed;
+        static EventHandler<FirebasePushNotificationDataEventArgs> _notificationReceived;
 
         public static Application CurrentApp { get { return app; } }
 
@@ -58,10 +60,12 @@ namespace Renrator
             }
             else
             {
-                // Each offline event pushes a new modal; two offline events in a row stack two
-                // notices, while the next online event pops only one.
-                _internetPage = new InternetPage();
-                await CurrentApp.MainPage.Navigation.PushModalAsync(_internetPage);
+                // One notice at a time: a further offline event while it shows pushes no other.
+                if (_internetPage == null)
+                {
+                    _internetPage = new InternetPage();
+                    await CurrentApp.MainPage.Navigation.PushModalAsync(_internetPage);
+                }
             }
         }
 
@@ -85,14 +89,17 @@ namespace Renrator
         {
             IsForeground = true;
 
-            // These two lambdas are not detached first, so each further OnStart adds another
-            // subscription and a received message shows one more popup.
-            CrossFirebasePushNotification.Current.OnTokenRefresh += (s, p) =>
+            // The plugin outlives each App, so the handlers attached last in this process are
+            // detached first: one subscription per event and one popup per message.
+            CrossFirebasePushNotification.Current.OnTokenRefresh -= _tokenRefreshed;
+            CrossFirebasePushNotification.Current.OnNotificationReceived -= _notificationReceived;
+
+            CrossFirebasePushNotification.Current.OnTokenRefresh += _tokenRefreshed = (s, p) =>
             {
                 SaveToken(p.Token);
             };
 
-            CrossFirebasePushNotification.Current.OnNotificationReceived += (s, p) =>
+            CrossFirebasePushNotification.Current.OnNotificationReceived += _notificationReceived = (s, p) =>
             {
                 // Default title and empty body and link are kept when the data lacks a key; a
                 // present key whose value is not a string becomes null.
@@ -117,8 +124,6 @@ namespace Renrator
 
             CrossFirebasePushNotification.Current.OnNotificationAction += Current_OnNotificationAction;
             CrossFirebasePushNotification.Current.OnNotificationDeleted += Current_OnNotificationDeleted;
-            // OnStart can run more than once per process, so each named handler is detached before
-            // it is attached; this keeps one subscription per event and one popup per message.
             CrossFirebasePushNotification.Current.OnNotificationOpened += Current_OnNotificationOpened; ;
             CrossFirebasePushNotification.Current.OnNotificationError += Current_OnNotificationError;
         }
@@ -161,17 +166,17 @@ namespace Renrator
             CrossFirebasePushNotification.Current.RegisterForPushNotifications();
         }
 
-        private void Current_OnNotificationOpened(object source, FirebasePushNotificationResponseEventArgs e)
+        private static void Current_OnNotificationOpened(object source, FirebasePushNotificationResponseEventArgs e)
         {
             HandlePushNotification(e);
         }
 
-        private void Current_OnNotificationDeleted(object source, FirebasePushNotificationDataEventArgs e)
+        private static void Current_OnNotificationDeleted(object source, FirebasePushNotificationDataEventArgs e)
         {
 
         }
 
-        private void Current_OnNotificationAction(object source, FirebasePushNotificationResponseEventArgs e)
+        private static void Current_OnNotificationAction(object source, FirebasePushNotificationResponseEventArgs e)
         {
 
         }
@@ -197,7 +202,7 @@ namespace Renrator
             }
         }
 
-        public async void HandlePushNotification(FirebasePushNotificationResponseEventArgs message)
+        public static async void HandlePushNotification(FirebasePushNotificationResponseEventArgs message)
         {
             try
             {
@@ -263,7 +268,7 @@ namespace Renrator
             }
         }
 
-        private void Current_OnNotificationError(object source, FirebasePushNotificationErrorEventArgs e)
+        private static void Current_OnNotificationError(object source, FirebasePushNotificationErrorEventArgs e)
         {
 
         }

@@ -111,8 +111,8 @@ namespace Renrator
         bool isFirstTime = true;
 
         /// <summary>
-        /// Rules run in order, and only some branches return. A "Security" URL is opened outside
-        /// but still falls through to the later checks.
+        /// Rules run in order, and only some branches return. Cancel is set before any await, as the
+        /// web view reads it when the handler returns.
         /// </summary>
         async void WebViewCustom_Navigating(object sender, WebNavigatingEventArgs e)
         {
@@ -125,8 +125,10 @@ namespace Renrator
 
             if (e.Url.Contains("Security"))
             {
-                await Launcher.OpenAsync(e.Url);
                 e.Cancel = true;
+                await Launcher.OpenAsync(e.Url);
+
+                return;
             }
 
             // Meeting and chat links go to the system launcher so the native apps can handle them.
@@ -134,8 +136,8 @@ namespace Renrator
             || e.Url.StartsWith("https://meet.google") || e.Url.StartsWith("https://teams.live") || e.Url.Contains("https://wa.me")
             || e.Url.StartsWith("whatsapp://", StringComparison.OrdinalIgnoreCase))
             {
-                await Launcher.OpenAsync(e.Url);
                 e.Cancel = true;
+                await Launcher.OpenAsync(e.Url);
 
                 return;
             }
@@ -144,6 +146,7 @@ namespace Renrator
             || e.Url.Equals("http://www.partnerschool.example/"))
             {
                 Xamarin.Essentials.SecureStorage.Remove("Credentials");
+                Plugin.Settings.CrossSettings.Current.Remove("Credentials");
                 App.GoLoginPage();
             }
             else if (e.Url.Equals("https://www.schoolportal.example/index.cshtml") || e.Url.Contains("Welcome"))
@@ -164,7 +167,7 @@ namespace Renrator
                     _urlToDownload = e.Url;
                     e.Cancel = true;
 
-                    webViewCustom.Source = "https://drive.google.com/viewerng/viewer?embedded=true&url=" + e.Url;
+                    webViewCustom.Source = "https://drive.google.com/viewerng/viewer?embedded=true&url=" + Uri.EscapeDataString(e.Url);
                     topNavigation.IsVisibleDownloadButton = true;
                 }
                 else if(e.Url.EndsWith(".docx") || e.Url.EndsWith(".doc")
@@ -178,8 +181,8 @@ namespace Renrator
                 }
                 else if(!e.Url.Contains("schoolportal") && !e.Url.Contains("portalapp"))
                 {
-                    await Browser.OpenAsync(e.Url);
                     e.Cancel = true;
+                    await Browser.OpenAsync(e.Url);
                 }
                 else
                 {
@@ -222,6 +225,7 @@ namespace Renrator
             if (e.Result == WebNavigationResult.Success && e.Url.Equals(Constants.LoginUrl))
             {
                 Xamarin.Essentials.SecureStorage.Remove("Credentials");
+                Plugin.Settings.CrossSettings.Current.Remove("Credentials");
 
                 App.GoLoginPage();
             }
@@ -247,13 +251,14 @@ namespace Renrator
         }
 
         /// <summary>
-        /// Posts the saved token with the web view's cookies so the server ties it to the logged-in
-        /// session. Automatic cookies are off so the header set by hand is the one sent.
+        /// Posts the saved token, or else the live one, with the web view's cookies so the server ties
+        /// it to the logged-in session. Automatic cookies are off so the header set by hand is the one
+        /// sent.
         /// </summary>
         async void WebViewCustom_OnGetCookiesDone(object sender, string e)
         {
             var tokenModel = new TokenModel {
-                token = await SettingsHelper.Token()
+                token = await SettingsHelper.Token() ?? CrossFirebasePushNotification.Current.Token
             };
 
             var myContent = JsonConvert.SerializeObject(tokenModel);
@@ -278,7 +283,14 @@ namespace Renrator
 
                 request.Headers.Add("Cookie", e);
 
-                await httpClient.SendAsync(request);
+                // A network error or timeout is dropped; the next Welcome page sends the token again.
+                try
+                {
+                    await httpClient.SendAsync(request);
+                }
+                catch (Exception)
+                {
+                }
             }
         }
 

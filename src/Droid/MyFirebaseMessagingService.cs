@@ -55,8 +55,8 @@ namespace Renrator.Droid
             intent.PutExtra("body", message);
 
             // The notification id doubles as the request code, so each notification keeps its own
-            // title and body extras.
-            PendingIntent pendingIntent = PendingIntent.GetActivity(ApplicationContext, notificationId, intent, PendingIntentFlags.UpdateCurrent);
+            // title and body extras. Android 12 and later require a mutability flag.
+            PendingIntent pendingIntent = PendingIntent.GetActivity(ApplicationContext, notificationId, intent, PendingIntentFlags.UpdateCurrent | PendingIntentFlags.Immutable);
 
             using (NotificationManager manager = NotificationManager.FromContext(ApplicationContext))
             {
@@ -135,8 +135,7 @@ namespace Renrator.Droid
 
                     if (!(string.IsNullOrEmpty(notificationMessage)))
                     {
-                        // All errors are swallowed, so a bad payload drops the message without a
-                        // trace.
+                        // An error drops the message; it is logged below.
                         if (Xamarin.Forms.Application.Current is App app && app.IsForeground == true)
                         {
                             PlayNotificationSound();
@@ -152,9 +151,9 @@ namespace Renrator.Droid
                     }
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                Log.Debug(TAG, ex.Message);
             }
         }
 

@@ -53,6 +53,7 @@ namespace Android.Content
             Phone.Receivers.Add((receiver, filter));
             return null;
         }
+        public void UnregisterReceiver(BroadcastReceiver receiver) => Phone.Receivers.RemoveAll(r => r.Receiver == receiver);
         public object GetSystemService(string name) => name == DownloadService ? new Android.App.DownloadManager() : null;
     }
 

@@ -142,7 +142,12 @@ namespace Xamarin.Forms.Platform.Android
         {
             this.application = application;
             Screen.Application = application;
-            MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, alert) => Screen.Alert = alert);
+            // An alert of a page that is shown goes on top of those already up, as dialogs stack on Android.
+            MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, alert) =>
+            {
+                if (Shown(page))
+                    Screen.Alerts.Add(alert);
+            });
             application.PropertyChanging += (s, e) =>
             {
                 if (e.PropertyName == nameof(Application.MainPage))
@@ -170,6 +175,9 @@ namespace Xamarin.Forms.Platform.Android
             Top.SendAppearing();
             application.SendStart();
         }
+
+        bool Shown(Page page) => page == application.MainPage || application.MainPage.Navigation.ModalStack.Contains(page)
+            || page.Parent is Page parent && Shown(parent);
 
         static void Show(Page page)
         {
@@ -206,7 +214,7 @@ namespace Xamarin.Forms.Platform.Android
     public static class Screen
     {
         internal static Application Application;
-        internal static AlertArguments Alert;
+        internal static readonly List<AlertArguments> Alerts = new List<AlertArguments>();
         static readonly ConditionalWeakTable<Element, WebViewRenderer> renderers = new ConditionalWeakTable<Element, WebViewRenderer>();
 
         // Creates the registered renderer of each element in the tree that has none yet.
@@ -239,10 +247,10 @@ namespace Xamarin.Forms.Platform.Android
             lines.Add("page: " + Name(Application.MainPage));
             lines.AddRange(Application.MainPage.Navigation.ModalStack.Select(m => "modal: " + Name(m)));
             lines.AddRange(PopupNavigation.Instance.PopupStack.Select(p => "popup: " + Name(p)));
-            if (Alert != null)
+            if (Alerts.LastOrDefault() is AlertArguments alert)
             {
-                lines.Add($"alert: {Alert.Title}: {Alert.Message}");
-                foreach (var (text, result) in new[] { (Alert.Accept, true), (Alert.Cancel, false) })
+                lines.Add($"alert: {alert.Title}: {alert.Message}");
+                foreach (var (text, result) in new[] { (alert.Accept, true), (alert.Cancel, false) })
                     if (text != null)
                     {
                         items.Add(result);
@@ -321,8 +329,8 @@ namespace Xamarin.Forms.Platform.Android
                     ((IButtonController)button).SendClicked();
                     break;
                 case bool result:
-                    var alert = Alert;
-                    Alert = null;
+                    var alert = Alerts.Last();
+                    Alerts.Remove(alert);
                     alert.SetResult(result);
                     break;
                 default:

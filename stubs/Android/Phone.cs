@@ -94,7 +94,7 @@ namespace Android
                 Receivers.Clear();
                 services.Clear();
                 Webkit.CookieManager.Instance = new Webkit.CookieManager();
-                Xamarin.Forms.Platform.Android.Screen.Alert = null;
+                Xamarin.Forms.Platform.Android.Screen.Alerts.Clear();
                 Xamarin.Forms.Platform.Android.Screen.Application = null;
                 while (Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopupStack.Count > 0)
                     Rg.Plugins.Popup.Services.PopupNavigation.Instance.PopAsync();

@@ -8,6 +8,7 @@ namespace Plugin.Settings.Abstractions
     {
         bool AddOrUpdateValue(string key, string value);
         string GetValueOrDefault(string key, string defaultValue);
+        void Remove(string key);
     }
 }
 
@@ -30,6 +31,12 @@ namespace Plugin.Settings
 
             public string GetValueOrDefault(string key, string defaultValue) =>
                 File.Exists(PathOf(key)) ? File.ReadAllText(PathOf(key)) : defaultValue;
+
+            public void Remove(string key)
+            {
+                if (File.Exists(PathOf(key)))
+                    File.Delete(PathOf(key));
+            }
         }
     }
 }

@@ -9,6 +9,7 @@ namespace Renrator.Tests
         {
             SignedIn();
             Run("net off");
+            Run("net off");
             Assert.Contains("page: NavigationPage > MainPage", WaitForScreen("modal: InternetPage"));
             var mark = Output.Length;
             Run("net on");

@@ -24,6 +24,8 @@ namespace Renrator.Tests
             Tap("button: Descargar");
             WaitForScreen("alert: Académica");
             Assert.Equal(File.ReadAllBytes(Path.Combine(portalFiles, "tareas.zip")), File.ReadAllBytes(Path.Combine(Data, "Download", "tareas.zip")));
+            Tap("Ok");
+            Assert.DoesNotContain("alert:", Run("screen"));
         }
     }
 }

@@ -28,8 +28,7 @@ namespace Renrator.Droid.Interface
         }
 
         /// <summary>
-        /// Each call registers another receiver. Any finished download later raises
-        /// OnFileDownloaded once per registered receiver.
+        /// Each call registers a receiver that unregisters itself once a download completes.
         /// </summary>
         public void DownloadFile(string url, string folder)
         {
@@ -92,6 +91,7 @@ namespace Renrator.Droid.Interface
             String action = intent.Action;
             if (DownloadManager.ActionDownloadComplete.Equals(action))
             {
+                context.UnregisterReceiver(this);
                 // Throws if the handler was null when registered, meaning no one had subscribed
                 // before DownloadFile.
                 _eventHandler(this, new DownloadEventArgs(true));

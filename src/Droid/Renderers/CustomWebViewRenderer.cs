@@ -24,8 +24,12 @@ namespace Renrator.Droid.Renderers
         {
             base.OnElementChanged(e);
             var view = e.NewElement as CustomWebView;
-            // Handlers are attached whenever a new element arrives. The old element's handlers are
-            // never detached.
+            // Handlers move from the old element to each new one.
+            if (e.OldElement is CustomWebView oldView)
+            {
+                oldView.OnLoadUrl -= OnLoadUrl;
+                oldView.OnGetCookies -= View_OnGetCookies;
+            }
             if (e.NewElement != null)
             {
                 var webView = Control;
