@@ -48,7 +48,7 @@ namespace Renrator
 
             topNavigation.IsVisibleBackButton = false;
             topNavigation.Command = new Command(WebViewBack);
-            topNavigation.IDownloadCommand = new Command(DownloadFileFromUrl);
+            topNavigation.DownloadCommand = new Command(DownloadFileFromUrl);
 
             _authModel = authModel;
             LoadPage(authModel);

@@ -15,7 +15,7 @@ namespace Renrator.Droid
     {
         public static Context AppContext;
 
-        public MainApplication(IntPtr handle, JniHandleOwnership transer) : base(handle, transer)
+        public MainApplication(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer)
         {
 
         }

@@ -32,12 +32,12 @@ namespace Renrator.Droid
 
         // Async void: a failing save isn't observed by Firebase, and the token is saved only while
         // a Forms App instance exists.
-        public async override void OnNewToken(string p0)
+        public async override void OnNewToken(string token)
         {
-            base.OnNewToken(p0);
+            base.OnNewToken(token);
             if (Xamarin.Forms.Application.Current is App app)
             {
-                await app.SaveToken(p0);
+                await app.SaveToken(token);
             }
         }
 
@@ -82,12 +82,12 @@ namespace Renrator.Droid
                 {
                     // The channel id and name are both the package name. A channel is created once
                     // and reused after that.
-                    string channelZero = ApplicationContext.PackageName;
-                    NotificationChannel channel = manager.GetNotificationChannel(channelZero);
+                    string channelId = ApplicationContext.PackageName;
+                    NotificationChannel channel = manager.GetNotificationChannel(channelId);
 
                     if (channel == null)
                     {
-                        channel = new NotificationChannel(channelZero, channelZero, NotificationImportance.Default)
+                        channel = new NotificationChannel(channelId, channelId, NotificationImportance.Default)
                         {
                             LockscreenVisibility = NotificationVisibility.Public
                         };
@@ -96,7 +96,7 @@ namespace Renrator.Droid
                     }
 
                     channel.Dispose();
-                    notification = notification.SetChannelId(channelZero);
+                    notification = notification.SetChannelId(channelId);
                 }
 
                 // Sound plays here on top of the channel's own sound, so both may play.

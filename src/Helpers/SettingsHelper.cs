@@ -43,9 +43,9 @@ namespace Renrator.Helpers
             }
             catch(Exception ex)
             {
-                var secure = AppSettings.GetValueOrDefault("Credentials", (string)null);
+                var result = AppSettings.GetValueOrDefault("Credentials", (string)null);
 
-                return (string.IsNullOrEmpty(secure)) ? null : JsonConvert.DeserializeObject<AuthModel>(secure);
+                return (string.IsNullOrEmpty(result)) ? null : JsonConvert.DeserializeObject<AuthModel>(result);
             }
         }
 
@@ -74,9 +74,9 @@ namespace Renrator.Helpers
             }
             catch (Exception ex)
             {
-                var secure = AppSettings.GetValueOrDefault("Token", (string)null);
+                var result = AppSettings.GetValueOrDefault("Token", (string)null);
 
-                return (string.IsNullOrEmpty(secure)) ? null : secure;
+                return (string.IsNullOrEmpty(result)) ? null : result;
             }
         }
     }

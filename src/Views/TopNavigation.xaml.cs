@@ -36,7 +36,7 @@ namespace Renrator.Views
         /// <summary>
         /// Runs on the download button.
         /// </summary>
-        public ICommand IDownloadCommand
+        public ICommand DownloadCommand
         {
             get => downloadButton.Command;
             set => downloadButton.Command = value;
