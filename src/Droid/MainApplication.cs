@@ -42,7 +42,7 @@ namespace Renrator.Droid
             {
                 // Notification channels exist only from API 26, so the channel id and name are set
                 // only there.
-                if ((int)Android.OS.Build.VERSION.SdkInt >= 26)
+                if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.O)
                 {
                     FirebasePushNotificationManager.DefaultNotificationChannelId = "FirebasePushNotificationChannel";
                     FirebasePushNotificationManager.DefaultNotificationChannelName = "General";

@@ -73,12 +73,12 @@ namespace Renrator.Droid
                     .SetSound(RingtoneManager.GetDefaultUri(RingtoneType.Notification))
                     .SetContentIntent(pendingIntent);
 
-                if ((int)Android.OS.Build.VERSION.SdkInt >= 21)
+                if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.Lollipop)
                 {
                     notification.SetSmallIcon(Resource.Drawable.ic_notification); // Android 5.0+ Notification Icon
                 }
 
-                if ((int)Android.OS.Build.VERSION.SdkInt >= 26)
+                if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.O)
                 {
                     // The channel id and name are both the package name. A channel is created once
                     // and reused after that.

@@ -96,11 +96,13 @@ namespace Android.OS
 
     public class PersistableBundle : Bundle { }
 
+    public enum BuildVersionCodes { Lollipop = 21, O = 26, R = 30 }
+
     public static class Build
     {
         public static class VERSION
         {
-            public static int SdkInt => 30;
+            public static BuildVersionCodes SdkInt => BuildVersionCodes.R;
         }
     }
 
