@@ -124,7 +124,7 @@ namespace Renrator
 
             CrossFirebasePushNotification.Current.OnNotificationAction += Current_OnNotificationAction;
             CrossFirebasePushNotification.Current.OnNotificationDeleted += Current_OnNotificationDeleted;
-            CrossFirebasePushNotification.Current.OnNotificationOpened += Current_OnNotificationOpened; ;
+            CrossFirebasePushNotification.Current.OnNotificationOpened += Current_OnNotificationOpened;
             CrossFirebasePushNotification.Current.OnNotificationError += Current_OnNotificationError;
         }
 

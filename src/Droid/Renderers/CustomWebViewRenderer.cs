@@ -32,16 +32,15 @@ namespace Renrator.Droid.Renderers
             }
             if (e.NewElement != null)
             {
-                var webView = Control;
                 Control.Settings.SetSupportMultipleWindows(false);
                 var client = new WebChromeClient();
-                webView.Settings.AllowFileAccess = true;
-                webView.Settings.JavaScriptEnabled = true;
-                webView.Settings.DomStorageEnabled = true;
+                Control.Settings.AllowFileAccess = true;
+                Control.Settings.JavaScriptEnabled = true;
+                Control.Settings.DomStorageEnabled = true;
                 // JavaScript and DOM storage are on, but file URLs can't reach other files or
                 // origins.
-                webView.Settings.AllowUniversalAccessFromFileURLs = false;
-                webView.Settings.AllowFileAccessFromFileURLs = false;
+                Control.Settings.AllowUniversalAccessFromFileURLs = false;
+                Control.Settings.AllowFileAccessFromFileURLs = false;
 
                 _customWeb = view;
                 view.OnLoadUrl += OnLoadUrl;
@@ -86,9 +85,8 @@ namespace Renrator.Droid.Renderers
             };
 
             string serializedModel = JsonConvert.SerializeObject(model);
-            string postDataString = serializedModel;
 
-            var postData = Encoding.UTF8.GetBytes(postDataString);
+            var postData = Encoding.UTF8.GetBytes(serializedModel);
             Control.PostUrl(Constants.SendTokenUrl, postData);
         }
     }
