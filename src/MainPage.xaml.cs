@@ -145,8 +145,7 @@ namespace Renrator
             || e.Url.Equals("https://www.schoolportal.example/") || e.Url.Equals("http://www.schoolportal.example/") 
             || e.Url.Equals("http://www.partnerschool.example/"))
             {
-                Xamarin.Essentials.SecureStorage.Remove("Credentials");
-                Plugin.Settings.CrossSettings.Current.Remove("Credentials");
+                SettingsHelper.RemoveCredentials();
                 App.GoLoginPage();
             }
             else if (e.Url.Equals("https://www.schoolportal.example/index.cshtml") || e.Url.Contains("Welcome"))
@@ -224,8 +223,7 @@ namespace Renrator
 
             if (e.Result == WebNavigationResult.Success && e.Url.Equals(Constants.LoginUrl))
             {
-                Xamarin.Essentials.SecureStorage.Remove("Credentials");
-                Plugin.Settings.CrossSettings.Current.Remove("Credentials");
+                SettingsHelper.RemoveCredentials();
 
                 App.GoLoginPage();
             }

@@ -49,6 +49,15 @@ namespace Renrator.Helpers
             }
         }
 
+        /// <summary>
+        /// Forgets the credentials in both places they may have been stored.
+        /// </summary>
+        public static void RemoveCredentials()
+        {
+            SecureStorage.Remove("Credentials");
+            AppSettings.Remove("Credentials");
+        }
+
         public static async Task Token(string token)
         {
             try
